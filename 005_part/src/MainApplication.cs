@@ -103,9 +103,9 @@ internal class MainApplication
             }
             else
             {
-                g_UserPass = basOpeReg.GetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "PKEY");
+                g_UserPass = OpeReg.GetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "PKEY");
             }
-            if (!(bool)basOpeReg.SetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "NAME", g_UserName))
+            if (!(bool)OpeReg.SetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "NAME", g_UserName))
             {
                 if (g_MsgFlag == 1)
                 {
@@ -113,7 +113,7 @@ internal class MainApplication
                 }
                 Environment.Exit(-((ProgramCode / 3 + ProgramCode / 7 + 128) % 127 + 1));
             }
-            if (!(bool)basOpeReg.SetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "UID", g_UserID))
+            if (!(bool)OpeReg.SetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "UID", g_UserID))
             {
                 if (g_MsgFlag == 1)
                 {
@@ -121,7 +121,7 @@ internal class MainApplication
                 }
                 Environment.Exit(-((ProgramCode / 3 + ProgramCode / 7 + 128) % 127 + 1));
             }
-            if (!(bool)basOpeReg.SetRegWORD("Software\\GARDENIA Applications\\GARDENIALicense", "PDC", g_PDC))
+            if (!(bool)OpeReg.SetRegWORD("Software\\GARDENIA Applications\\GARDENIALicense", "PDC", g_PDC))
             {
                 if (g_MsgFlag == 1)
                 {
@@ -129,7 +129,7 @@ internal class MainApplication
                 }
                 Environment.Exit(-((ProgramCode / 3 + ProgramCode / 7 + 128) % 127 + 1));
             }
-            if (!(bool)basOpeReg.SetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "PKEY", g_UserPass))
+            if (!(bool)OpeReg.SetRegValue("Software\\GARDENIA Applications\\GARDENIALicense", "PKEY", g_UserPass))
             {
                 if (g_MsgFlag == 1)
                 {

@@ -454,6 +454,13 @@ namespace VOL3DPnt{
 				}
 			}
 
+			return PointRange();
+
+		}
+
+		//点の範囲と有効高さ・グラデーション範囲の設定（DXF、CSV、テスト点に共通）
+		public bool PointRange()
+		{
 			// Fewer than two points is treated as a failed read, although the lists keep whatever
 			// was loaded.
 			if(oPn.Count < 2){return(false);}
@@ -486,7 +493,6 @@ namespace VOL3DPnt{
 			jkn.Gz2 = System.Math.Ceiling(jkn.Pz2 + 0.5);
 
 			return(true);
-
 		}
 
 		/// <summary>
