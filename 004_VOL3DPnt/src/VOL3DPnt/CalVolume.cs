@@ -9,11 +9,10 @@ namespace VOL3DPnt {
         public Cvol volSub;
 
         private MainForm owner;
-        private Cvol done;                              //最後に計算した条件と結果
         private TextBox Ksx, Ksy, Kd_I, Kd_J, B_i, B_j, KZh, keta_v;
         private TextBox Cv, Bv, Sv, OutCount;
         private Label RangeLabel, MeshLabel;
-        private Button CalcButton, FitButton, OKButton, CanButton;
+        private Button CalcButton, OKButton, CanButton;
 
         public CalVolume(MainForm owner) {
             this.owner = owner;
@@ -38,11 +37,8 @@ namespace VOL3DPnt {
             keta_v = Box(g1, "keta_v", "土量の表示桁数（小数）", ref y);
             RangeLabel = new Label { Name = "RangeLabel", AutoSize = true, Location = new System.Drawing.Point(12, y + 4) };
             MeshLabel = new Label { Name = "MeshLabel", AutoSize = true, Location = new System.Drawing.Point(12, y + 26) };
-            FitButton = new Button { Name = "FitButton", Text = "点範囲に合わせる", Location = new System.Drawing.Point(330, y + 50), Size = new Size(176, 28) };
-            FitButton.Click += FitButton_Click;
             g1.Controls.Add(RangeLabel);
             g1.Controls.Add(MeshLabel);
-            g1.Controls.Add(FitButton);
             Controls.Add(g1);
 
             //結果
@@ -153,26 +149,18 @@ namespace VOL3DPnt {
         //入力を写しに読む。誤りは null
         private Cvol GetInput() {
             Cvol v = (volSub != null) ? volSub.Clone() : new Cvol();
-            if (!GetD(Ksx, out v.Ksx) || !GetD(Ksy, out v.Ksy)) return null;
-            if (!GetD(Kd_I, out v.Kd_I) || !GetD(Kd_J, out v.Kd_J)) return null;
-            if (v.Kd_I <= 0) { Error(Kd_I, Kd_I.Tag + " は 0 より大きくしてください。"); return null; }
-            if (v.Kd_J <= 0) { Error(Kd_J, Kd_J.Tag + " は 0 より大きくしてください。"); return null; }
-            if (!GetI(B_i, 1, int.MaxValue, out v.B_i) || !GetI(B_j, 1, int.MaxValue, out v.B_j)) return null;
-            if (!GetD(KZh, out v.KZh)) return null;
-            if (!GetI(keta_v, 0, 15, out v.keta_v)) return null;
+            if (!JokenForm.GetD(Ksx, out v.Ksx, Text) || !JokenForm.GetD(Ksy, out v.Ksy, Text)) return null;
+            if (!JokenForm.GetD(Kd_I, out v.Kd_I, Text) || !JokenForm.GetD(Kd_J, out v.Kd_J, Text)) return null;
+            if (!JokenForm.GetI(B_i, out v.B_i, Text) || !JokenForm.GetI(B_j, out v.B_j, Text)) return null;
+            if (!JokenForm.GetD(KZh, out v.KZh, Text)) return null;
+            if (!JokenForm.GetI(keta_v, out v.keta_v, Text)) return null;
             return v;
-        }
-
-        private static bool Same(Cvol a, Cvol b) {
-            return a != null && b != null && a.Ksx == b.Ksx && a.Ksy == b.Ksy && a.Kd_I == b.Kd_I && a.Kd_J == b.Kd_J
-                && a.B_i == b.B_i && a.B_j == b.B_j && a.KZh == b.KZh;
         }
 
         private void Run(Cvol v) {
             Cursor = Cursors.WaitCursor;
             try {
                 int nout = Calc(v);
-                done = v.Clone();
                 ResultDisp(v, nout);
             } finally {
                 Cursor = Cursors.Default;
@@ -185,53 +173,14 @@ namespace VOL3DPnt {
             Run(v);
         }
 
-        //--- OK：条件と結果を返す（同じ条件で計算済みでなければ計算する）---
+        //--- OK：条件と結果を返す---
         private void OKButton_Click(object sender, EventArgs e) {
             Cvol v = GetInput();
             if (v == null) return;
-            if (Same(v, done)) {
-                v.Cv = done.Cv;
-                v.Bv = done.Bv;
-            } else {
-                Run(v);
-            }
+            Run(v);
             volSub = v;
             DialogResult = DialogResult.OK;
         }
 
-        //--- 点範囲に合わせる：間隔はそのまま、開始位置と数を決める ---
-        private void FitButton_Click(object sender, EventArgs e) {
-            if (owner == null) return;
-            double dx, dy;
-            if (!GetD(Kd_I, out dx) || !GetD(Kd_J, out dy)) return;
-            if (dx <= 0) { Error(Kd_I, Kd_I.Tag + " は 0 より大きくしてください。"); return; }
-            if (dy <= 0) { Error(Kd_J, Kd_J.Tag + " は 0 より大きくしてください。"); return; }
-            Cjkn j = owner.jkn;
-            double sx = Math.Floor(j.Px1 / dx) * dx;
-            double sy = Math.Floor(j.Py1 / dy) * dy;
-            Ksx.Text = sx.ToString();
-            Ksy.Text = sy.ToString();
-            B_i.Text = Math.Max(1, (int)Math.Ceiling((j.Px2 - sx) / dx)).ToString();
-            B_j.Text = Math.Max(1, (int)Math.Ceiling((j.Py2 - sy) / dy)).ToString();
-        }
-
-        private bool GetD(TextBox t, out double v) {
-            if (double.TryParse(t.Text.Trim(), out v) && !double.IsNaN(v) && !double.IsInfinity(v)) return true;
-            Error(t, t.Tag + "（" + t.Name + "）の値が正しくありません。");
-            return false;
-        }
-
-        private bool GetI(TextBox t, int min, int max, out int v) {
-            if (int.TryParse(t.Text.Trim(), out v) && v >= min && v <= max) return true;
-            string r = (max == int.MaxValue) ? min + " 以上の整数" : min + "～" + max + " の整数";
-            Error(t, t.Tag + "（" + t.Name + "）の値が正しくありません。" + r + "を入れてください。");
-            return false;
-        }
-
-        private void Error(TextBox t, string text) {
-            MessageBox.Show(text, "土量計算", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            t.Focus();
-            t.SelectAll();
-        }
     }
 }

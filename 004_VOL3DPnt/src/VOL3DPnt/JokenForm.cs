@@ -139,29 +139,24 @@ namespace VOL3DPnt {
         //--- OK：全項目を写しに読み、誤りがあれば開いたまま ---
         private void OKButton_Click(object sender, EventArgs e) {
             Cjkn j = (jknSub != null) ? jknSub.Clone() : new Cjkn();
-            if (!GetD(Uz1, out j.Uz1) || !GetD(Uz2, out j.Uz2)) return;
-            if (j.Uz1 >= j.Uz2) { Error(Uz2, "有効高さ範囲の上限は下限より大きくしてください。"); return; }
-            if (!GetD(Gz1, out j.Gz1) || !GetD(Gz2, out j.Gz2)) return;
-            if (j.Gz1 >= j.Gz2) { Error(Gz2, "グラデーション高さ範囲の上限は下限より大きくしてください。"); return; }
+            if (!GetD(Uz1, out j.Uz1, Text) || !GetD(Uz2, out j.Uz2, Text)) return;
+            if (!GetD(Gz1, out j.Gz1, Text) || !GetD(Gz2, out j.Gz2, Text)) return;
             j.PDispSW = PDispSW.Checked ? 1 : 0;
             j.LDispSW = LDispSW.Checked ? 1 : 0;
             j.SDispSW = SDispSW.Checked ? 1 : 0;
             j.KDispSW = KDispSW.Checked ? 1 : 0;
             j.SlineSW = SlineSW.Checked ? 1 : 0;
             j.NearSW = NearSW.Checked ? 1 : 0;
-            if (!GetI(SlineKB, 0, 1, out j.SlineKB)) return;
-            if (!GetD(NearDist, out j.NearDist)) return;
-            if (j.NearDist < 0) { Error(NearDist, NearDist.Tag + " は 0 以上にしてください。"); return; }
-            if (!GetD(Ksx, out j.Ksx) || !GetD(Ksy, out j.Ksy)) return;
-            if (!GetI(Knx, 1, int.MaxValue, out j.Knx) || !GetI(Kny, 1, int.MaxValue, out j.Kny)) return;
-            if (!GetD(Kdx, out j.Kdx) || !GetD(Kdy, out j.Kdy)) return;
-            if (j.Kdx <= 0) { Error(Kdx, Kdx.Tag + " は 0 より大きくしてください。"); return; }
-            if (j.Kdy <= 0) { Error(Kdy, Kdy.Tag + " は 0 より大きくしてください。"); return; }
-            if (!GetD(Krt, out j.Krt)) return;
-            if (!GetI(Ki, int.MinValue, int.MaxValue, out j.Ki) || !GetI(Kj, int.MinValue, int.MaxValue, out j.Kj)) return;
-            if (!GetI(KZh, 0, 2, out j.KZh)) return;
-            if (!GetI(keta_k, 0, 15, out j.keta_k)) return;
-            if (!GetI(GridType, 0, 2, out j.GridType)) return;
+            if (!GetI(SlineKB, out j.SlineKB, Text)) return;
+            if (!GetD(NearDist, out j.NearDist, Text)) return;
+            if (!GetD(Ksx, out j.Ksx, Text) || !GetD(Ksy, out j.Ksy, Text)) return;
+            if (!GetI(Knx, out j.Knx, Text) || !GetI(Kny, out j.Kny, Text)) return;
+            if (!GetD(Kdx, out j.Kdx, Text) || !GetD(Kdy, out j.Kdy, Text)) return;
+            if (!GetD(Krt, out j.Krt, Text)) return;
+            if (!GetI(Ki, out j.Ki, Text) || !GetI(Kj, out j.Kj, Text)) return;
+            if (!GetI(KZh, out j.KZh, Text)) return;
+            if (!GetI(keta_k, out j.keta_k, Text)) return;
+            if (!GetI(GridType, out j.GridType, Text)) return;
             j.DXFextSW = DXFextSW.Checked ? 1 : 0;
             j.DXFentSW = DXFentSW.Checked ? 1 : 0;
             j.DXFmmSW = DXFmmSW.Checked ? 1 : 0;
@@ -169,23 +164,22 @@ namespace VOL3DPnt {
             DialogResult = DialogResult.OK;
         }
 
-        private bool GetD(TextBox t, out double v) {
-            if (double.TryParse(t.Text.Trim(), out v) && !double.IsNaN(v) && !double.IsInfinity(v)) return true;
-            Error(t, t.Tag + "（" + t.Name + "）の値が正しくありません。");
-            return false;
+        //--- 数値の読込：読めなければ項目名を示し false（土量計算でも使う）---
+        internal static bool GetD(TextBox t, out double v, string caption) {
+            if (double.TryParse(t.Text.Trim(), out v)) return true;
+            return Error(t, caption);
         }
 
-        private bool GetI(TextBox t, int min, int max, out int v) {
-            if (int.TryParse(t.Text.Trim(), out v) && v >= min && v <= max) return true;
-            string r = (min == int.MinValue) ? "整数" : (max == int.MaxValue) ? min + " 以上の整数" : min + "～" + max + " の整数";
-            Error(t, t.Tag + "（" + t.Name + "）の値が正しくありません。" + r + "を入れてください。");
-            return false;
+        internal static bool GetI(TextBox t, out int v, string caption) {
+            if (int.TryParse(t.Text.Trim(), out v)) return true;
+            return Error(t, caption);
         }
 
-        private void Error(TextBox t, string text) {
-            MessageBox.Show(text, "条件設定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        private static bool Error(TextBox t, string caption) {
+            MessageBox.Show(t.Tag + "（" + t.Name + "）の値が正しくありません。", caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             t.Focus();
             t.SelectAll();
+            return false;
         }
     }
 }
