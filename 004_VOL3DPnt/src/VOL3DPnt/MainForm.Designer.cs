@@ -260,7 +260,7 @@ namespace VOL3DPnt
         {
             env.mouse_mode = 0;
             MenuDsp(1);
-            ZoomInButton.Checked = true;
+            ZoomOutButton.Checked = true;
             env.mouse_mode = 220;
         }
 

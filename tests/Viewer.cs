@@ -1,0 +1,84 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using VOL3DPnt;
+
+// 004: the started program's form, its handlers and its view.
+static class Viewer
+{
+    static AppDomain domain;
+
+    // OpenTK names its window after the entry assembly, which the test host lacks; it then takes the
+    // loaded assembly that the domain is named after. So the form runs in a domain named so.
+    public static void Run(CrossAppDomainDelegate test)
+    {
+        if (domain == null) domain = AppDomain.CreateDomain("Tests.dll", null, AppDomain.CurrentDomain.SetupInformation);
+        domain.DoCallBack(test);
+    }
+
+    public static MainForm Form()
+    {
+        var f = new MainForm();
+        f.Show();
+        Application.DoEvents();
+        return f;
+    }
+
+    public static object Get(object o, string name)
+    {
+        return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+    }
+
+    public static object Call(object o, string name, params object[] args)
+    {
+        return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(o, args);
+    }
+
+    public static void Click(MainForm f, string handler)
+    {
+        Call(f, handler, f, EventArgs.Empty);
+    }
+
+    public static void Mouse(MainForm f, string handler, int x, int y)
+    {
+        Call(f, "glControl1_" + handler, Get(f, "glControl1"), new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+    }
+
+    // The view as the control shows it.
+    public static Bitmap View(MainForm f)
+    {
+        var gl = (Control)Get(f, "glControl1");
+        var b = new Bitmap(gl.ClientSize.Width, gl.ClientSize.Height);
+        gl.DrawToBitmap(b, new Rectangle(0, 0, b.Width, b.Height));
+        return b;
+    }
+
+    public static int Lit(Bitmap b)
+    {
+        int n = 0;
+        for (int y = 0; y < b.Height; y++)
+            for (int x = 0; x < b.Width; x++)
+                if (b.GetPixel(x, y).GetBrightness() > 0.1f) n++;
+        return n;
+    }
+
+    // A background worker as MainForm's workers run the jobs (progress and cancellation on).
+    public static BackgroundWorker Worker()
+    {
+        return new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+    }
+
+    public static DoWorkEventArgs Args()
+    {
+        return new DoWorkEventArgs(null);
+    }
+
+    // Presses the named button of a message box that the next call will show.
+    public static Process PressLater(string button)
+    {
+        return Process.Start(new ProcessStartInfo("bash", "-c \"w=$(timeout 30 xdotool search --sync --name '" + button + "' | head -1) && sleep 1 && xdotool key --window $w Return\"") { UseShellExecute = false });
+    }
+}
