@@ -16,7 +16,25 @@ static class Viewer
     public static void Run(CrossAppDomainDelegate test)
     {
         if (domain == null) domain = AppDomain.CreateDomain("Tests.dll", null, AppDomain.CurrentDomain.SetupInformation);
-        domain.DoCallBack(test);
+        domain.SetData("test", test);
+        domain.DoCallBack(RunHere);
+        string error = (string)domain.GetData("error");
+        if (error != null) throw new Xunit.Sdk.XunitException(error);
+    }
+
+    // Assertion exceptions do not cross domains: their text does.
+    static void RunHere()
+    {
+        AppDomain d = AppDomain.CurrentDomain;
+        d.SetData("error", null);
+        try
+        {
+            ((CrossAppDomainDelegate)d.GetData("test"))();
+        }
+        catch (Exception e)
+        {
+            d.SetData("error", e.ToString());
+        }
     }
 
     public static MainForm Form()
