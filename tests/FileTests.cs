@@ -65,7 +65,7 @@ public class FileTests
             Assert.Equal(9.001, f.jkn.Uz2, 9);
             Assert.Equal(new[] { 4.0, 10.0 }, new[] { f.jkn.Gz1, f.jkn.Gz2 });
 
-            var box = Viewer.PressLater("^OK$");
+            var box = Programs.PressLater("^OK$");
             Assert.False(f.CSVRead(Temp("bad.csv", "0,10,20,5,\n1,abc,40,7,\n")));
             box.WaitForExit();
         }

@@ -38,13 +38,10 @@ static class Programs
         }
     }
 
-    // Presses Return on the first window (a message box's button) whose name matches, once it shows.
-    public static void PressButton(string name)
+    // Clicks the first window (a message box's button) whose name matches, once it shows.
+    public static Process PressLater(string name)
     {
-        using (var x = Process.Start(new ProcessStartInfo("bash", "-c \"w=$(timeout 30 xdotool search --sync --name '" + name + "' | head -1) && sleep 1 && xdotool key --window $w Return\"") { UseShellExecute = false }))
-        {
-            x.WaitForExit(40000);
-        }
+        return Process.Start(new ProcessStartInfo("bash", "-c \"w=$(timeout 30 xdotool search --sync --name '" + name + "' | head -1) && sleep 1 && xdotool mousemove --window $w 5 5 click 1\"") { UseShellExecute = false });
     }
 
     // Runs a program that shows a message box, presses its OK button and gives the exit code.
@@ -52,7 +49,7 @@ static class Programs
     {
         using (var p = Start(exe, args, dir))
         {
-            PressButton("^OK$");
+            PressLater("^OK$").WaitForExit(40000);
             if (!p.WaitForExit(60000)) { p.Kill(); throw new TimeoutException(exe + " " + args); }
             return (sbyte)(byte)p.ExitCode;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -92,11 +91,5 @@ static class Viewer
     public static DoWorkEventArgs Args()
     {
         return new DoWorkEventArgs(null);
-    }
-
-    // Presses the named button of a message box that the next call will show.
-    public static Process PressLater(string button)
-    {
-        return Process.Start(new ProcessStartInfo("bash", "-c \"w=$(timeout 30 xdotool search --sync --name '" + button + "' | head -1) && sleep 1 && xdotool key --window $w Return\"") { UseShellExecute = false });
     }
 }
