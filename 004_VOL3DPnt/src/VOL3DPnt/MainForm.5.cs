@@ -151,8 +151,8 @@ namespace VOL3DPnt {
             toolStripProgressBar1 = new ToolStripProgressBar();
             toolStripProgressBar1.Visible = false;
             ZahyoTextBox = new ToolStripTextBox();
-            ZahyoTextBox.Size = new Size(170, 25);
-            ZahyoTextBox.ReadOnly = true;
+            ZahyoTextBox.AutoSize = false;
+            ZahyoTextBox.Size = new Size(300, 25);
             toolStrip1.Items.AddRange(new ToolStripItem[] {
                 ToolButton(ref DXFReadButton, "DXF", NewDXFToolStripMenuItem_Click),
                 ToolButton(ref CSVReadButton, "CSV", NewCSVToolStripMenuItem_Click),
@@ -177,9 +177,12 @@ namespace VOL3DPnt {
                 toolStripSeparator6,
                 ToolButton(ref DelPointButton, "点削除", DelPointToolStripMenuItem_Click),
                 ToolButton(ref DelLineButton, "線削除", DelLineToolStripMenuItem_Click),
-                ToolButton(ref MVolClasButton, "土量", CalVolToolStripMenuItem_Click),
-                toolStripProgressBar1,
+                ToolButton(ref MVolClasButton, "土量", CalVolToolStripMenuItem_Click)});
+            //座標・進み具合は下の帯に置く
+            StatusStrip statusStrip1 = new StatusStrip();
+            statusStrip1.Items.AddRange(new ToolStripItem[] {
                 ZahyoTextBox,
+                toolStripProgressBar1,
                 ToolButton(ref CancelButton, "中止", CancelButton_Click)});
             CancelButton.Visible = false;
 
@@ -203,8 +206,9 @@ namespace VOL3DPnt {
             openFileDialog1 = new OpenFileDialog();
             saveFileDialog1 = new SaveFileDialog();
 
-            ClientSize = new Size(1240, 720);
+            ClientSize = new Size(1200, 720);
             Controls.Add(panel1);
+            Controls.Add(statusStrip1);
             Controls.Add(toolStrip1);
             Controls.Add(menuStrip1);
             MainMenuStrip = menuStrip1;
