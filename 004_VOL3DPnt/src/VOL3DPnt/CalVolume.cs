@@ -66,12 +66,8 @@ namespace VOL3DPnt {
         }
 
         private TextBox Box(Control parent, string name, string label, ref int y) {
-            Label l = new Label { Text = label, AutoSize = true, Location = new System.Drawing.Point(12, y + 4) };
-            TextBox t = new TextBox { Name = name, Tag = label, Location = new System.Drawing.Point(330, y), Width = 176, TextAlign = HorizontalAlignment.Right };
+            TextBox t = JokenForm.Box(parent, name, label, ref y, 330, 176);
             t.TextChanged += (s, e) => MeshDisp();
-            parent.Controls.Add(l);
-            parent.Controls.Add(t);
-            y += 27;
             return t;
         }
 

@@ -94,9 +94,10 @@ namespace VOL3DPnt {
             return g;
         }
 
-        private TextBox Box(Control parent, string name, string label, ref int y) {
+        //--- 項目名と入力欄（土量計算でも使う）---
+        internal static TextBox Box(Control parent, string name, string label, ref int y, int x = 260, int width = 110) {
             Label l = new Label { Text = label, AutoSize = true, Location = new System.Drawing.Point(12, y + 4) };
-            TextBox t = new TextBox { Name = name, Tag = label, Location = new System.Drawing.Point(260, y), Width = 110, TextAlign = HorizontalAlignment.Right };
+            TextBox t = new TextBox { Name = name, Tag = label, Location = new System.Drawing.Point(x, y), Width = width, TextAlign = HorizontalAlignment.Right };
             parent.Controls.Add(l);
             parent.Controls.Add(t);
             y += 27;

@@ -9,9 +9,9 @@ namespace VOL3DPnt {
             double y1 = jkn.Py1, y2 = jkn.Py2;
             double z1 = jkn.Pz1, z2 = jkn.Pz2;
             //範囲が無い向きは 0～100
-            if (!HasSpan(x1, x2)) { x1 = 0; x2 = 100; }
-            if (!HasSpan(y1, y2)) { y1 = 0; y2 = 100; }
-            if (!HasSpan(z1, z2)) { z1 = 0; z2 = 100; }
+            if (x2 <= x1) { x1 = 0; x2 = 100; }
+            if (y2 <= y1) { y1 = 0; y2 = 100; }
+            if (z2 <= z1) { z1 = 0; z2 = 100; }
             Random rnd = new Random();
             oPn.Clear();
             for (int i = 0; i < n; i++) {
@@ -22,10 +22,6 @@ namespace VOL3DPnt {
             }
             //範囲・有効高さ・グラデーション範囲はファイル読込と同じく決める
             PointRange();
-        }
-
-        private static bool HasSpan(double a, double b) {
-            return !double.IsNaN(a) && !double.IsNaN(b) && !double.IsInfinity(a) && !double.IsInfinity(b) && b > a;
         }
     }
 }
