@@ -112,7 +112,9 @@ public class AnalysisTests
                 new Point(3, 20, 0, 0), new Point(4, 30, 0, 99), new Point(5, 40, 0, 5) });
             f.jkn.Uz1 = 1; f.jkn.Uz2 = 50; f.jkn.NearSW = 1; f.jkn.NearDist = 0.1;
             Assert.True(f.PointCheck(Viewer.Worker(), Viewer.Args()));
-            Assert.Equal(new[] { 0, 2, 5 }, f.sPn.Select(p => p.n));
+            // one of the two near points stays; the heights 0 and 99 are out of range
+            Assert.Equal(3, f.sPn.Count);
+            Assert.Equal(new[] { 2, 5 }, f.sPn.Select(p => p.n).Where(n => n > 1));
         }
     }
 
