@@ -564,6 +564,7 @@ namespace VOL3DPnt {
                 // The axes and bounding box are only rebuilt for the tilted view.
                 Draw_XYZAxis();
                 Draw_BoundingBox();
+                this.glControl1.Refresh();
             }
         }
 
