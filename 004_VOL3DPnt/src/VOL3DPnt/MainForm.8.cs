@@ -145,9 +145,13 @@ namespace VOL3DPnt {
                 && Cross(x1, y1, x2, y2, x3, y3) * Cross(x1, y1, x2, y2, x4, y4) < 0;
         }
 
-        //--- 三角形 t の (x,y) での高さ ---
+        //--- 消された三角形（p1 = -1）や範囲外の頂点を持つものは使わない ---
+        private bool TriValid(STri t) {
+            return !(t.p1 < 0 || t.p1 >= sPn.Count || t.p2 < 0 || t.p2 >= sPn.Count || t.p3 < 0 || t.p3 >= sPn.Count);
+        }
+
+        //--- 三角形 t の (x,y) での高さ（t は TriValid）---
         private bool TriHeight(STri t, double x, double y, ref double z) {
-            if (t.p1 < 0 || t.p1 >= sPn.Count || t.p2 < 0 || t.p2 >= sPn.Count || t.p3 < 0 || t.p3 >= sPn.Count) return false;
             Point a = sPn[t.p1], b = sPn[t.p2], c = sPn[t.p3];
             if (!InTri(a, b, c, x, y)) return false;
             double nx = (b.y - a.y) * (c.z - a.z) - (b.z - a.z) * (c.y - a.y);
@@ -161,7 +165,7 @@ namespace VOL3DPnt {
         //--- 三角網上の (x,y) の高さ。面の外は false ---
         public bool GetHeight(double x, double y, ref double z) {
             for (int t = 0; t < sTr.Count; t++) {
-                if (TriHeight(sTr[t], x, y, ref z)) return true;
+                if (TriValid(sTr[t]) && TriHeight(sTr[t], x, y, ref z)) return true;
             }
             return false;
         }
@@ -181,7 +185,7 @@ namespace VOL3DPnt {
                     bgWorker.ReportProgress(t / rc);
                 }
                 STri tr = sTr[t];
-                if (tr.p1 < 0 || tr.p1 >= sPn.Count || tr.p2 < 0 || tr.p2 >= sPn.Count || tr.p3 < 0 || tr.p3 >= sPn.Count) continue;
+                if (!TriValid(tr)) continue;
                 //格子座標（i,j）での三角形の範囲
                 double imin = double.MaxValue, imax = double.MinValue, jmin = double.MaxValue, jmax = double.MinValue;
                 foreach (int p in new int[] { tr.p1, tr.p2, tr.p3 }) {
