@@ -84,6 +84,25 @@ public class ViewTests
         }
     }
 
+    // Issue 10: the wheel still zooms once a modal dialog (here the version box) has been closed.
+    [Fact]
+    public void WheelZoomsAfterADialogWasClosed() { Viewer.Run(WheelZoomsAfterADialogWasClosedBody); }
+
+    static void WheelZoomsAfterADialogWasClosedBody()
+    {
+        using (MainForm f = WithPoints())
+        {
+            var box = Programs.PressLater("^OK$");
+            Viewer.Click(f, "VersionStripMenuItem_Click");
+            box.WaitForExit();
+            var gl = (System.Windows.Forms.Control)Viewer.Get(f, "glControl1");
+            var p = gl.PointToScreen(new System.Drawing.Point(gl.Width / 2, gl.Height / 2));
+            float before = f.scale;
+            Viewer.XInput("mousemove " + p.X + " " + p.Y + " click 1 click 4");
+            Assert.NotEqual(before, f.scale);
+        }
+    }
+
     [Fact]
     public void SettingsWrittenOnClosingComeBackAtTheNextStart() { Viewer.Run(SettingsWrittenOnClosingComeBackAtTheNextStartBody); }
 

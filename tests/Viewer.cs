@@ -64,6 +64,20 @@ static class Viewer
         Call(f, "glControl1_" + handler, Get(f, "glControl1"), new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
     }
 
+    // Real pointer input through the X server (xdotool), then the events it brings are handled.
+    public static void XInput(string args)
+    {
+        using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
+        {
+            p.WaitForExit(10000);
+        }
+        for (int i = 0; i < 20; i++)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(25);
+        }
+    }
+
     // The view as the control shows it.
     public static Bitmap View(MainForm f)
     {
