@@ -18,11 +18,12 @@ public class CsvToExcelTests
         string dir = Path.Combine(Path.GetTempPath(), "csvtoexcel" + Path.GetRandomFileName());
         Directory.CreateDirectory(dir);
         Write(dir, "format.csv",
-            "4,2,ＭＳ ゴシック\n10,20,0,15\n" +
+            // six columns declared, five widths given: the sixth is hidden
+            "6,2,ＭＳ ゴシック\n10,20,0,15,12\n" +
             "1,4,31214,0,売上\n00522,-1,3,0\n,,,\n1111,1111,1111,1111\n" +
-            "2,4,0,0,\n0,0,0,0\n@,0.00,\"#,##0\",\n0,0,0,0\n" +
+            "2,4,0,0,\n0,0,0,0\n@,0.00,\"#,##0\",yyyy/mm/dd\n0,0,0,0\n" +
             "-1,4,0,0,明細\n0,0,0,0\n,,,\n0,0,0,0\n");
-        Write(dir, "data.csv", "品名,金額,隠し,単価\nりんご,1234.5,x,3000\nみかん,abc,y,12\n合計,99,z,7\n");
+        Write(dir, "data.csv", "品名,金額,隠し,単価,日付\nりんご,1234.5,x,3000,2024/01/15\nみかん,abc,y,(12),45000\n合計,99,z,7,\n");
         return dir;
     }
 
@@ -54,6 +55,10 @@ public class CsvToExcelTests
             Assert.Equal(1234.5, s.Cell(2, 2).Value);
             Assert.Equal(3000.0, s.Cell(2, 3).Value);
             Assert.Equal("abc", s.Cell(3, 2).Value);
+            Assert.Equal(-12.0, s.Cell(3, 3).Value);
+            // a date column takes a date or a date serial
+            Assert.Equal(new System.DateTime(2024, 1, 15), s.Cell(2, 4).GetDateTime());
+            Assert.Equal(System.DateTime.FromOADate(45000), s.Cell(3, 4).GetDateTime());
             var s2 = book.Worksheet(2);
             Assert.Equal("明細", s2.Name);
             Assert.Equal("合計", s2.Cell(1, 1).Value);

@@ -123,13 +123,14 @@ namespace CsvToExcelV
 
                 LForm.RowCount = SubFunc.LForm_Read(PArg, ref FP, ref LForm, HForm.ColCount);
                 // A format block whose row count is below 1 repeats its layout until the CSV ends.
-                // The loop then exits only through the break on a failed Cell_Read.
+                // The loop then exits through the break at the end of the data.
                 if (LForm.RowCount < 1) LForm.RowCount = 9999999;
 
                 for (i = 0; i < LForm.RowCount; i++)
                 {
-                    // The cell format is applied before the row's data is read, so it is applied
-                    // even when the read then fails.
+                    // The cell format is applied before the row's data is read, so the end of the
+                    // data is checked first: no empty row below the data gets the format.
+                    if (FP.Csvfp.EndOfData) break;
                     SubFunc.Cell_Form(HForm, LForm,ref xlsxCreator1);
 
                     if (SubFunc.Cell_Read(HForm, LForm, FP, ref xlsxCreator1) < 0) break;

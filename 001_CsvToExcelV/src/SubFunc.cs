@@ -150,15 +150,15 @@ namespace CsvToExcelV
 
 			//２行目・・・列の幅
 			ALine = FP.Fmtfp.ReadFields();
-			// A width line longer than the declared column count raises ColCount. Every width
-			// field must be an integer.
+			// A width line longer than the declared column count raises ColCount; a shorter one
+			// leaves the missing columns at width 0, hidden. Every width field must be an integer.
 			if(ALine.Length > HForm.ColCount)
 				HForm.ColCount = ALine.Length;
 			HForm.ColNo = new int[HForm.ColCount];
 			HForm.ColWidth = new int[HForm.ColCount];
 			icF = 0;
 			for( icC = 0; icC < HForm.ColCount; icC++ ) {
-				HForm.ColWidth[icC] = System.Convert.ToInt32(ALine[icC]);
+				HForm.ColWidth[icC] = (icC < ALine.Length) ? System.Convert.ToInt32(ALine[icC]) : 0;
 				// A width of zero or less hides the column. Visible columns get consecutive ColNo
 				// values, which map source columns to Excel columns.
 				if(HForm.ColWidth[icC] > 0) {
@@ -399,6 +399,7 @@ namespace CsvToExcelV
 		{
 			String[] ALine;
 			int iC, iL;
+			DateTime dDate;
 
 			//ＣＳＶファイルのＥＯＦチェック
 			if(FP.Csvfp.EndOfData)
@@ -407,6 +408,10 @@ namespace CsvToExcelV
 			ALine = FP.Csvfp.ReadFields();
 			iC = 0;
 			for( iL = 0; iL < ALine.Length; iL++ ) {
+				// This stops once iC reaches ColCount, before writing, so extra data fields beyond
+				// the row's format are ignored.
+				if(iC >= LForm.ColCount) 
+					break;
 				// Columns with ColNo -1 have zero or negative width and are dropped. iC counts
 				// only the columns that are kept, so it indexes both Excel columns and
 				// LForm.CellFmt.
@@ -423,35 +428,34 @@ namespace CsvToExcelV
 						if( SS.IsNumeric(ALine[iL]) ) {
 							// The first character of the cell format decides the type. Formats
 							// starting with # or 0 store a number. Formats starting with y, M, d,
-							// h, m or s store the value as a date serial via ToOADate. Any other
-							// format stores text.
+							// h, m or s store the number as a date serial. Any other format stores
+							// text. Numbers are read as IsNumeric reads them.
 							if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "#")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDouble(ALine[iL]);
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "0")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDouble(ALine[iL]);
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "y")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDateTime(ALine[iL]).ToOADate();
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "M")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDateTime(ALine[iL]).ToOADate();
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "d")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDateTime(ALine[iL]).ToOADate();
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "h")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDateTime(ALine[iL]).ToOADate();
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "m")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDateTime(ALine[iL]).ToOADate();
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else if(VBStrings.LeftB(LForm.CellFmt[iC], 1) == "s")
-								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = System.Convert.ToDateTime(ALine[iL]).ToOADate();
+								xlsxCreator1.Pos(iC, HForm.NRowCount).Double = Double.Parse(ALine[iL], System.Globalization.NumberStyles.Any);
 							else
 								xlsxCreator1.Pos(iC, HForm.NRowCount).Str = ALine[iL];
+						} else if("yMdhms".IndexOf(VBStrings.LeftB(LForm.CellFmt[iC], 1)) >= 0 && DateTime.TryParse(ALine[iL], out dDate)) {
+							// A date string under a date format is stored as its date serial.
+							xlsxCreator1.Pos(iC, HForm.NRowCount).Double = dDate.ToOADate();
 						} else {
 							xlsxCreator1.Pos(iC, HForm.NRowCount).Str = ALine[iL];
 						}
 					}
 				}
-				// This stops once iC reaches ColCount, so extra data fields beyond the row's
-				// format are ignored.
-				if(iC >= LForm.ColCount) 
-					break;
 				iC++;
 			}
 			return 0;
