@@ -101,20 +101,52 @@ public class AnalysisTests
     }
 
     [Fact]
+    public void JobsOnTheFormsWorkersEndAsTheWorkerDid() { Viewer.Run(JobsOnTheFormsWorkersEndAsTheWorkerDidBody); }
+
+    static void JobsOnTheFormsWorkersEndAsTheWorkerDidBody()
+    {
+        using (MainForm f = PlanePoints())
+        {
+            Assert.True(f.PointCheck(Viewer.Worker(), Viewer.Args()));
+            Assert.True(f.TriangleCreate(Viewer.Worker(), Viewer.Args()));
+            // a triangulation that failed leaves no mesh and no change to save
+            Viewer.Call(f, "backgroundWorker1_RunWorkerCompleted", null, new System.ComponentModel.RunWorkerCompletedEventArgs(null, new InvalidOperationException(), false));
+            Assert.Empty(f.sTr);
+            Assert.Equal(0, f.env.vdtch);
+
+            // the grid job on its own worker touches the form only from the form's thread
+            Triangulate(f);
+            f.jkn.Ksx = 5; f.jkn.Ksy = 5; f.jkn.Knx = 5; f.jkn.Kny = 5; f.jkn.Kdx = 20; f.jkn.Kdy = 20; f.jkn.GridType = 1;
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                var w = (System.ComponentModel.BackgroundWorker)Viewer.Get(f, "backgroundWorker3");
+                bool done = false;
+                w.RunWorkerCompleted += (o, e) => done = true;
+                w.RunWorkerAsync();
+                for (int i = 0; i < 3000 && !done; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(10); }
+                Assert.Equal(25, f.kPn.Count);
+            }
+            finally { System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false; }
+        }
+    }
+
+    [Fact]
     public void NearPointsAndHeightsOutOfRangeAreThinned() { Viewer.Run(NearPointsAndHeightsOutOfRangeAreThinnedBody); }
 
     static void NearPointsAndHeightsOutOfRangeAreThinnedBody()
     {
         using (MainForm f = Viewer.Form())
         {
+            // 0 is near 1 and 2, which are not near each other
             f.oPn.AddRange(new[] {
-                new Point(0, 0, 0, 5), new Point(1, 0.05, 0, 6), new Point(2, 10, 0, 5),
-                new Point(3, 20, 0, 0), new Point(4, 30, 0, 99), new Point(5, 40, 0, 5) });
+                new Point(0, 0, 0, 5), new Point(1, 0.05, 0.08, 6), new Point(2, 0.06, -0.05, 4), new Point(3, 10, 0, 5),
+                new Point(4, 20, 0, 0), new Point(5, 30, 0, 99), new Point(6, 40, 0, 5) });
             f.jkn.Uz1 = 1; f.jkn.Uz2 = 50; f.jkn.NearSW = 1; f.jkn.NearDist = 0.1;
             Assert.True(f.PointCheck(Viewer.Worker(), Viewer.Args()));
-            // one of the two near points stays; the heights 0 and 99 are out of range
-            Assert.Equal(3, f.sPn.Count);
-            Assert.Equal(new[] { 2, 5 }, f.sPn.Select(p => p.n).Where(n => n > 1));
+            // of two near points the higher stays, and a dropped one drops no other; the heights
+            // 0 and 99 are out of range
+            Assert.Equal(new[] { 1, 2, 3, 6 }, f.sPn.Select(p => p.n));
         }
     }
 

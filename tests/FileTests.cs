@@ -35,6 +35,11 @@ public class FileTests
             "0", "VERTEX", "8", "0", "10", "50", "20", "50", "30", "8",
             "0", "VERTEX", "8", "0", "10", "60", "20", "50",
             "0", "VERTEX", "8", "0", "10", "60", "20", "60", "30", "9",
+            "0", "SEQEND",
+            // a closed POLYLINE wholly outside the extents adds nothing
+            "0", "POLYLINE", "8", "0", "66", "1", "70", "1",
+            "0", "VERTEX", "8", "0", "10", "5000", "20", "5000",
+            "0", "VERTEX", "8", "0", "10", "6000", "20", "5000",
             "0", "SEQEND", "0", "ENDSEC", "0", "EOF");
         using (MainForm f = Viewer.Form())
         {
@@ -91,8 +96,13 @@ public class FileTests
             Assert.True(f.WkFWrite(path));
         }
         using (MainForm g = Viewer.Form())
+        // another program has the work file open for reading
+        using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
-            Assert.True(g.WkFRead(path));
+            var box = Programs.PressLater("^OK$");
+            bool read = g.WkFRead(path);
+            if (!box.HasExited) box.Kill();
+            Assert.True(read);
             Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, g.oPn.Select(p => p.z));
             Assert.Equal(new[] { 1, 1, 1, 1 }, g.sPn.Select(p => p.sw));
             Assert.Equal("0-3", g.oLn[0].p1 + "-" + g.oLn[0].p2);

@@ -295,9 +295,9 @@ namespace VOL3DPnt{
 									z_sw = 0;
 								}
 							}else if(ent_pl == 3){//polyline終了
-								// If no vertex of this POLYLINE lay inside the extents, count and
-								// p_first are still -1 and the closing line joins -1 to -1.
-								if(c70 == 1){
+								// If no vertex of this POLYLINE lay inside the extents, p_first is
+								// still -1 and there is nothing to close.
+								if(c70 == 1 && p_first >= 0){
 									oLn.Add(new SLine(count, p_first));
 								}
 								ent_pl = 0;
@@ -543,7 +543,7 @@ namespace VOL3DPnt{
 
 			try{
 				Encoding enc = Encoding.GetEncoding("Shift_JIS");
-				using(FileStream fs = new FileStream(openFileName, FileMode.Open))
+				using(FileStream fs = new FileStream(openFileName, FileMode.Open, FileAccess.Read))
 				using(ZipArchive archive = new ZipArchive(fs, ZipArchiveMode.Read))
 				{
 					ZipArchiveEntry entry = archive.GetEntry("workVP4data.txt");

@@ -288,13 +288,14 @@ public bool PointCheck(BackgroundWorker bgWorker, DoWorkEventArgs e)
 			if (wPn[oi].Dist(wPn[wi]) < gsa)
 			{
 					// Of two close points the higher one is kept; on equal heights the later one
-					// in X order stays.
-					if (wPn[oi].z < wPn[wi].z)
+					// in X order stays. A dropped point drops no further neighbours.
+					if (wPn[oi].z > wPn[wi].z)
 					{
 						wPn[wi].n = -1;
 						continue;
 					}
 				wPn[oi].n = -1;
+				break;
 			}
 		}
 	}
@@ -496,10 +497,11 @@ public bool SLineCheck(BackgroundWorker bgWorker, DoWorkEventArgs e)
 	{
 		p1 = wLn[a].p1;
 		p2 = wLn[a].p2;
-		wLn[a].p1 = wPnwk[p1];
-		wLn[a].p2 = wPnwk[p2];
+		wLn[a].p1 = Math.Min(wPnwk[p1], wPnwk[p2]);
+		wLn[a].p2 = Math.Max(wPnwk[p1], wPnwk[p2]);
     }
-    // Sorting lets the duplicate check below compare each line only with the last one added.
+    // With its ends ordered min,max, sorting lets the duplicate check below compare each line
+    // only with the last one added.
     wLn.Sort(SLine.CompareL);
 //
 // ワーク点仮設定をクリアー

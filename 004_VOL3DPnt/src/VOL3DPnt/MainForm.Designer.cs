@@ -402,10 +402,10 @@ namespace VOL3DPnt
             sw.Stop();
             System.Threading.Thread.Sleep(1000);
             glControl1.Cursor = System.Windows.Forms.Cursors.Default;
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 wPn.Clear(); sPn.Clear();
-                ZahyoTextBox.Text = "キャンセルされました";
+                ZahyoTextBox.Text = (e.Error != null) ? e.Error.Message : "キャンセルされました";
             }
             else
             {
@@ -508,10 +508,10 @@ namespace VOL3DPnt
 
             sw.Stop();
             System.Threading.Thread.Sleep(1000);
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 sTr.Clear(); tLn.Clear(); jTr.Clear();
-                ZahyoTextBox.Text = "キャンセルされました";
+                ZahyoTextBox.Text = (e.Error != null) ? e.Error.Message : "キャンセルされました";
             }
             else
             {
@@ -601,9 +601,9 @@ namespace VOL3DPnt
         {
             System.ComponentModel.BackgroundWorker bgWorker = (System.ComponentModel.BackgroundWorker)sender;
             kPn.Clear();
-            CancelButton.Visible = true;
             CancelSwitch = 0;
-            Refresh(); System.Windows.Forms.Application.DoEvents();
+            // the form is touched only on its own thread
+            Invoke((System.Windows.Forms.MethodInvoker)delegate { CancelButton.Visible = true; Refresh(); });
             double dspC = System.Math.Cos(jkn.Krt * PAI / 180d);
             double dspS = System.Math.Sin(jkn.Krt * PAI / 180d);
             double vz = 0d;
@@ -669,10 +669,10 @@ namespace VOL3DPnt
 
             sw.Stop();
             System.Threading.Thread.Sleep(1000);
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 kPn.Clear();
-                ZahyoTextBox.Text = "キャンセルされました";
+                ZahyoTextBox.Text = (e.Error != null) ? e.Error.Message : "キャンセルされました";
             }
             else
             {
@@ -688,8 +688,11 @@ namespace VOL3DPnt
                 }
             }
             CancelButton.Visible = false;
-            jkn.KSHTime = sw.ElapsedMilliseconds.ToString();
-            ZahyoTextBox.Text = kPn.Count.ToString("N0") + " 点　取得";
+            if (!e.Cancelled && e.Error == null)
+            {
+                jkn.KSHTime = sw.ElapsedMilliseconds.ToString();
+                ZahyoTextBox.Text = kPn.Count.ToString("N0") + " 点　取得";
+            }
             this.Refresh();
             System.Windows.Forms.Application.DoEvents();
             ScreenDisp();

@@ -160,17 +160,17 @@ namespace LearnOpenTK.Common {
         public void Move(Vector2 Delta, int SW) {
             float dx, dy, dz;
             if (SW == 0) {
-                dx = _right.X * Delta.X + _up.X * Delta.Y;
-                dy = _right.Y * Delta.X + _up.Y * Delta.Y;
-                dz = _right.Z * Delta.X + _up.Z * Delta.Y;
+                dx = -_right.X * Delta.X + _up.X * Delta.Y;
+                dy = -_right.Y * Delta.X + _up.Y * Delta.Y;
+                dz = -_right.Z * Delta.X + _up.Z * Delta.Y;
 
                 Position = new Vector3(
-                    Position.X - dx * Scale,
+                    Position.X + dx * Scale,
                     Position.Y + dy * Scale,
                     Position.Z + dz * Scale
                         );
                 TargetPosition = new Vector3(
-                    TargetPosition.X - dx * Scale,
+                    TargetPosition.X + dx * Scale,
                     TargetPosition.Y + dy * Scale,
                     TargetPosition.Z + dz * Scale
                         );
@@ -290,8 +290,8 @@ namespace LearnOpenTK.Common {
 
 
             Vector3 pos = RotateCenterPosition;
-            // Shift to RotateCenterPosition, rotate, shift back; _up is a direction and is only
-            // rotated.
+            // Shift to RotateCenterPosition, rotate, shift back; _up and _right are directions and
+            // are only rotated.
             Vector3 vPosition0 = OpenTK.Vector3.Transform(Position - pos, rotX);
             vPosition0 = OpenTK.Vector3.Add(pos, vPosition0);
             Vector3 vTarget0 = OpenTK.Vector3.Transform(TargetPosition - pos, rotX);
@@ -301,7 +301,7 @@ namespace LearnOpenTK.Common {
             Position = vPosition0;
             TargetPosition = vTarget0;
             _up = vUp0;
-            _right = eye;
+            _right = OpenTK.Vector3.Transform(eye, rotX);
 
         }
 
