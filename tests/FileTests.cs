@@ -125,7 +125,7 @@ public class FileTests
         {
             foreach (string p in new[] { "a", "b", "c", "d", "e", "f", "b" }) f.UpathAdd(p);
             Assert.Equal(new[] { "b", "f", "e", "d", "c" }, f.env.upath);
-            var item = (System.Windows.Forms.ToolStripMenuItem)Viewer.Get(f, "dummy2ToolStripMenuItem");
+            var item = (System.Windows.Forms.ToolStripMenuItem)Viewer.Get(f, "Upath2ToolStripMenuItem");
             Assert.Equal("f", item.Text);
         }
     }

@@ -110,11 +110,11 @@ namespace VOL3DPnt {
                 MenuItem(ref SaveAsToolStripMenuItem, "名前を付けて保存", SaveAsToolStripMenuItem_Click),
                 MenuItem(ref SaveCSVToolStripMenuItem, "格子点CSV保存", SaveCSVToolStripMenuItem_Click),
                 toolStripSeparator1,
-                MenuItem(ref dummy1ToolStripMenuItem, "dummy1", dummy1ToolStripMenuItem_Click),
-                MenuItem(ref dummy2ToolStripMenuItem, "dummy2", dummy2ToolStripMenuItem_Click),
-                MenuItem(ref dummy3ToolStripMenuItem, "dummy3", dummy3ToolStripMenuItem_Click),
-                MenuItem(ref dummy4ToolStripMenuItem, "dummy4", dummy4ToolStripMenuItem_Click),
-                MenuItem(ref dummy5ToolStripMenuItem, "dummy5", dummy5ToolStripMenuItem_Click),
+                MenuItem(ref Upath1ToolStripMenuItem, "dummy1", Upath1ToolStripMenuItem_Click),
+                MenuItem(ref Upath2ToolStripMenuItem, "dummy2", Upath2ToolStripMenuItem_Click),
+                MenuItem(ref Upath3ToolStripMenuItem, "dummy3", Upath3ToolStripMenuItem_Click),
+                MenuItem(ref Upath4ToolStripMenuItem, "dummy4", Upath4ToolStripMenuItem_Click),
+                MenuItem(ref Upath5ToolStripMenuItem, "dummy5", Upath5ToolStripMenuItem_Click),
                 toolStripSeparator2,
                 MenuItem(ref EndToolStripMenuItem, "終了", EndToolStripMenuItem_Click)});
             //表示
@@ -126,7 +126,7 @@ namespace VOL3DPnt {
                 MenuItem(ref RoutSToolStripMenuItem, "範囲縮小", RoutSToolStripMenuItem_Click),
                 MenuItem(ref MoveToolStripMenuItem, "移動", MoveToolStripMenuItem_Click),
                 MenuItem(ref GradToolStripMenuItem, "グラデーション表示", GradToolStripMenuItem_Click),
-                MenuItem(ref DChgToolStripMenuItem, "平面／３Ｄ切替", button7_Click),
+                MenuItem(ref DChgToolStripMenuItem, "平面／３Ｄ切替", DChgToolStripMenuItem_Click),
                 MenuItem(ref BoundToolStripMenuItem, "外枠表示", BoundToolStripMenuItem_Click)});
             //編集
             MenuItem(ref EditToolStripMenuItem, "編集(&E)", null).DropDownItems.AddRange(new ToolStripItem[] {
@@ -167,7 +167,7 @@ namespace VOL3DPnt {
                 ToolButton(ref AreaSmallButton, "範囲縮小", RoutSToolStripMenuItem_Click),
                 ToolButton(ref AreaMoveButton, "移動", MoveToolStripMenuItem_Click),
                 ToolButton(ref GradtoolButton, "グラデ", GradToolStripMenuItem_Click),
-                ToolButton(ref Change2D3DButton, "2D/3D", button7_Click),
+                ToolButton(ref Change2D3DButton, "2D/3D", DChgToolStripMenuItem_Click),
                 ToolButton(ref BoundingBoxButton, "外枠", BoundToolStripMenuItem_Click),
                 toolStripSeparator5,
                 ToolButton(ref SetToolButton, "条件", SetToolStripMenuItem_Click),

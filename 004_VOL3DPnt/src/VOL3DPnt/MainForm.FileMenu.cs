@@ -127,7 +127,7 @@ namespace VOL3DPnt {
         }
 
         public void UpathDsp() {
-            ToolStripMenuItem[] items = { dummy1ToolStripMenuItem, dummy2ToolStripMenuItem, dummy3ToolStripMenuItem, dummy4ToolStripMenuItem, dummy5ToolStripMenuItem };
+            ToolStripMenuItem[] items = { Upath1ToolStripMenuItem, Upath2ToolStripMenuItem, Upath3ToolStripMenuItem, Upath4ToolStripMenuItem, Upath5ToolStripMenuItem };
             for (int k = 0; k < items.Length; k++) {
                 items[k].Text = env.upath[k];
                 items[k].Visible = !string.IsNullOrEmpty(env.upath[k]);

@@ -2,7 +2,7 @@ namespace VOL3DPnt
 {
     public partial class MainForm : System.Windows.Forms.Form
     {
-        private void dummy1ToolStripMenuItem_Click(object sender, System.EventArgs e)
+        private void Upath1ToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             if (env.vdtch == 1)
             {
@@ -43,7 +43,7 @@ namespace VOL3DPnt
             MenuDsp(0);
         }
 
-        private void dummy2ToolStripMenuItem_Click(object sender, System.EventArgs e)
+        private void Upath2ToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             if (env.vdtch == 1)
             {
@@ -84,7 +84,7 @@ namespace VOL3DPnt
             MenuDsp(0);
         }
 
-        private void dummy3ToolStripMenuItem_Click(object sender, System.EventArgs e)
+        private void Upath3ToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             if (env.vdtch == 1)
             {
@@ -125,7 +125,7 @@ namespace VOL3DPnt
             MenuDsp(0);
         }
 
-        private void dummy4ToolStripMenuItem_Click(object sender, System.EventArgs e)
+        private void Upath4ToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             if (env.vdtch == 1)
             {
@@ -166,7 +166,7 @@ namespace VOL3DPnt
             MenuDsp(0);
         }
 
-        private void dummy5ToolStripMenuItem_Click(object sender, System.EventArgs e)
+        private void Upath5ToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             if (env.vdtch == 1)
             {

@@ -100,11 +100,11 @@ namespace VOL3DPnt {
         private System.Windows.Forms.ToolStripMenuItem SaveCSVToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
-        private System.Windows.Forms.ToolStripMenuItem dummy1ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem dummy2ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem dummy3ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem dummy4ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem dummy5ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem Upath1ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem Upath2ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem Upath3ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem Upath4ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem Upath5ToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
         private System.Windows.Forms.ToolStripMenuItem EndToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem DispToolStripMenuItem;
@@ -505,7 +505,7 @@ namespace VOL3DPnt {
         }
 
         //定位置表示切り替え
-        private void button7_Click(object sender, EventArgs e) {
+        private void DChgToolStripMenuItem_Click(object sender, EventArgs e) {
             // This toggles between a fitted top-down view and a tilted view, using Dmode to decide
             // which one comes next.
             _camera.SetVectors2();
