@@ -565,8 +565,8 @@ namespace VOL3DPnt
 
             // Cosine and sine of the grid rotation Krt, in degrees, turn the two grid steps into
             // rotated X and Y offsets.
-            double sita = Math.Cos(jkn.Krt * PAI / 180.0);
-            double kasa = Math.Sin(jkn.Krt * PAI / 180.0);
+            double dspC = Math.Cos(jkn.Krt * PAI / 180.0);
+            double dspS = Math.Sin(jkn.Krt * PAI / 180.0);
             // The grid is drawn 5 units above the top of the data box so the surface below does
             // not hide it.
             float z = (float)(jkn.Pz2 - jkn.Pz1);
@@ -576,11 +576,11 @@ namespace VOL3DPnt
             {
                 // Lines along the second axis start at steps of Kdx along the rotated first axis
                 // and run (Kny - 1) * Kdy along the perpendicular.
-                x1 = jkn.Ksx + i * jkn.Kdx * sita - jkn.Px1;
-                y1 = jkn.Ksy + i * jkn.Kdx * kasa - jkn.Py1;
+                x1 = jkn.Ksx + i * jkn.Kdx * dspC - jkn.Px1;
+                y1 = jkn.Ksy + i * jkn.Kdx * dspS - jkn.Py1;
 
-                x2 = x1 - (jkn.Kny - 1) * jkn.Kdy * kasa;
-                y2 = y1 + (jkn.Kny - 1) * jkn.Kdy * sita;
+                x2 = x1 - (jkn.Kny - 1) * jkn.Kdy * dspS;
+                y2 = y1 + (jkn.Kny - 1) * jkn.Kdy * dspC;
 
                 // A grid with one row or one column gives zero-length lines, and these are left
                 // out.
@@ -600,11 +600,11 @@ namespace VOL3DPnt
             {
                 // Lines along the first axis start at steps of Kdy along the rotated perpendicular
                 // and run (Knx - 1) * Kdx.
-                x1 = jkn.Ksx - i * jkn.Kdy * kasa - jkn.Px1;
-                y1 = jkn.Ksy + i * jkn.Kdy * sita - jkn.Py1;
+                x1 = jkn.Ksx - i * jkn.Kdy * dspS - jkn.Px1;
+                y1 = jkn.Ksy + i * jkn.Kdy * dspC - jkn.Py1;
 
-                x2 = x1 + (jkn.Knx - 1) * jkn.Kdx * sita;
-                y2 = y1 + (jkn.Knx - 1) * jkn.Kdx * kasa;
+                x2 = x1 + (jkn.Knx - 1) * jkn.Kdx * dspC;
+                y2 = y1 + (jkn.Knx - 1) * jkn.Kdx * dspS;
 
                 if (x1 != x2 || y1 != y2)
                 {

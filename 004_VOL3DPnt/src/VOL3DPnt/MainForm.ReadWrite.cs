@@ -498,15 +498,15 @@ namespace VOL3DPnt{
 		/// <summary>
 		/// Reads one group pair: the code line, then the value line. Values are parsed as numbers
 		/// only for codes 10 to 39 and as integers only for 70 and 90; other pairs leave Value and
-		/// Code at zero. A non-numeric code line throws and ends the read.
+		/// IntValue at zero. A non-numeric code line throws and ends the read.
 		/// </summary>
-		public int GetDXF(StreamReader sr, ref string Line, ref double Value, ref int Code)
+		public int GetDXF(StreamReader sr, ref string Line, ref double Value, ref int IntValue)
 		{
-			int val;
-			val = Convert.ToInt32(sr.ReadLine());
+			int code;
+			code = Convert.ToInt32(sr.ReadLine());
 			Line = sr.ReadLine();
 
-			if(val >= 10 && val <= 39)
+			if(code >= 10 && code <= 39)
 			{
 				Value = Convert.ToDouble(Line);
 			}
@@ -514,15 +514,15 @@ namespace VOL3DPnt{
 			{
 				Value = 0.0;
 			}
-			if(val == 70 || val == 90)
+			if(code == 70 || code == 90)
 			{
-				Code = Convert.ToInt32(Line);
+				IntValue = Convert.ToInt32(Line);
 			}
 			else
 			{
-				Code = 0;
+				IntValue = 0;
 			}
-			return(val);
+			return(code);
 		}
 
 		public bool WkFRead(string openFileName)

@@ -268,23 +268,19 @@ namespace LearnOpenTK.Common {
         public void Rotate(Vector2 Delta) {
 
             // A drag across the whole control turns a full circle: 100 px on 800 px is -π/4.
-            var angle_z = -(float)(2.0 * Math.PI * (float)Delta.X / ControlWidth * 1);
-            var angle_x = -(float)(2.0 * Math.PI * (float)Delta.Y / ControlHeight * 1);
+            var angle_z = -(float)(2.0 * Math.PI * Delta.X / ControlWidth);
+            var angle_x = -(float)(2.0 * Math.PI * Delta.Y / ControlHeight);
 
 
-            Vector3 eye;
+            Vector3 right;
             Matrix4 View = GetViewMatrix2();
-            eye.X = View.M11;
-            eye.Y = View.M21;
-            eye.Z = View.M31;
-            Vector3 up;
-            up.X = View.M13;
-            up.Y = View.M23;
-            up.Z = View.M33;
+            right.X = View.M11;
+            right.Y = View.M21;
+            right.Z = View.M31;
 
-            Quaternion rotB = OpenTK.Quaternion.FromAxisAngle(new Vector3(eye), angle_x);
+            Quaternion tilt = OpenTK.Quaternion.FromAxisAngle(right, angle_x);
             // Tilts about the pre-rotation right axis first, then turns about world Z.
-            Quaternion rotX = OpenTK.Quaternion.Multiply(Quaternion.FromAxisAngle(new Vector3(0, 0, 1), angle_z), rotB);
+            Quaternion rotation = OpenTK.Quaternion.Multiply(Quaternion.FromAxisAngle(new Vector3(0, 0, 1), angle_z), tilt);
 
 
 
@@ -292,23 +288,23 @@ namespace LearnOpenTK.Common {
             Vector3 pos = RotateCenterPosition;
             // Shift to RotateCenterPosition, rotate, shift back; _up and _right are directions and
             // are only rotated.
-            Vector3 vPosition0 = OpenTK.Vector3.Transform(Position - pos, rotX);
+            Vector3 vPosition0 = OpenTK.Vector3.Transform(Position - pos, rotation);
             vPosition0 = OpenTK.Vector3.Add(pos, vPosition0);
-            Vector3 vTarget0 = OpenTK.Vector3.Transform(TargetPosition - pos, rotX);
+            Vector3 vTarget0 = OpenTK.Vector3.Transform(TargetPosition - pos, rotation);
             vTarget0 = OpenTK.Vector3.Add(pos, vTarget0);
-            Vector3 vUp0 = OpenTK.Vector3.Transform(_up, rotX);
+            Vector3 vUp0 = OpenTK.Vector3.Transform(_up, rotation);
 
             Position = vPosition0;
             TargetPosition = vTarget0;
             _up = vUp0;
-            _right = OpenTK.Vector3.Transform(eye, rotX);
+            _right = OpenTK.Vector3.Transform(right, rotation);
 
         }
 
         public void Resize() {
 
             // ControlHeight must be nonzero or the ratio is infinite or NaN.
-            AspectRatio = (float)ControlWidth / (float)ControlHeight;
+            AspectRatio = (float)ControlWidth / ControlHeight;
             Width = ControlWidth * Scale;
             Height = ControlHeight * Scale;
 
