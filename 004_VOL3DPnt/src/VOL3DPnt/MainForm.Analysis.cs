@@ -87,8 +87,8 @@ public bool HugeTriMake()
 	double y2 = jkn.Py2 + 1;
 	// Nine columns by two rows of points make an 8x1 grid of quads; e.g. extent -1000..1000 gives
 	// dx = 2002/8 = 250.25 and dy = 2002.
-	double dy = (y2 - y1) / (2 - 1);
-	double dx = (x2 - x1) / (9 - 1);
+	double dy = (y2 - y1) / devY;
+	double dx = (x2 - x1) / devX;
 	int tn;
 //
 // 巨大三角の取込み
@@ -96,18 +96,18 @@ public bool HugeTriMake()
 	if (sTr.Count > 0)
 	{
 // On a rebuild the previous grid points are taken out first so they are not added to sPn twice.
-for (int j = 0; j < 1 + 1; j++)
+for (int j = 0; j < devY + 1; j++)
 {
-for (int i = 0; i < 8 + 1; i++)
+for (int i = 0; i < devX + 1; i++)
 {
 	sPn.Remove(hugePnt[i, j]);
 	}
 	}
 	}
 
-for (int j = 0; j < 1 + 1; j++)
+for (int j = 0; j < devY + 1; j++)
 {
-for (int i = 0; i < 8 + 1; i++)
+for (int i = 0; i < devX + 1; i++)
 {
 	hugePnt[i, j] = new Point(-1, x1 + dx * i, y1 + dy * j, 0);
     // hugeNum records each grid point's index in sPn, so it must be read before the Add that
@@ -120,9 +120,9 @@ for (int i = 0; i < 8 + 1; i++)
 // Huge三角の四角形毎の作成
 //
 	tn = 0;
-for (int j = 0; j < 1; j++)
+for (int j = 0; j < devY; j++)
 {
-	for (int i = 0; i < 8; i++)
+	for (int i = 0; i < devX; i++)
 	{
 //
 // 三角１
@@ -153,9 +153,9 @@ public bool HugeTriRemove()
 {
 	int tn;
 
-for (int j = 0; j < 2; j++)
+for (int j = 0; j < devY + 1; j++)
 {
-for (int i = 0; i < 9; i++)
+for (int i = 0; i < devX + 1; i++)
 {
 	// Removing the grid points shrinks sPn, so any triangle whose index falls outside the new
 	// range touched the grid.
@@ -206,9 +206,9 @@ public bool PointCheck(BackgroundWorker bgWorker, DoWorkEventArgs e)
 // ワーク点作成
 //
     wPn.Clear();
-	// The first LRDays progress steps cover this copy loop, and the neighbour pass reports from
-	// LRDays on, about 70 more steps.
-	db = (oPn.Count / LRDays) + 1;
+	// The first 30 progress steps cover this copy loop, and the neighbour pass reports from 30
+	// on, about 70 more steps.
+	db = (oPn.Count / 30) + 1;
     for (int i = 0; i < oPn.Count; i++)
     {
 		if (bgWorker.CancellationPending)
@@ -267,7 +267,7 @@ public bool PointCheck(BackgroundWorker bgWorker, DoWorkEventArgs e)
 		}
 		if ((oi % db) == db - 1)
 		{
-			bgWorker.ReportProgress(LRDays + (oi / db));
+			bgWorker.ReportProgress(30 + (oi / db));
 		}
 		if (wPn[oi].n < 0)
 		{
@@ -394,7 +394,7 @@ public bool SLineCheck(BackgroundWorker bgWorker, DoWorkEventArgs e)
 
     wPn.Clear();
     wPnwk.Clear();
-	db = (oPn.Count / LRDays) + 1;
+	db = (oPn.Count / 30) + 1;
     for (int i = 0; i < oPn.Count; i++)
     {
 		if (bgWorker.CancellationPending)
@@ -463,7 +463,7 @@ public bool SLineCheck(BackgroundWorker bgWorker, DoWorkEventArgs e)
 		}
 		if ((oi % db) == db - 1)
 		{
-			bgWorker.ReportProgress(LRDays + (oi / db));
+			bgWorker.ReportProgress(30 + (oi / db));
 		}
 		if (wPn[oi].n < 0)
 		{

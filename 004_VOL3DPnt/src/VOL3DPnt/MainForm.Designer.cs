@@ -24,8 +24,8 @@ namespace VOL3DPnt {
         public List<STri> sTr = new List<STri>();       //三角形
         public List<JTri> jTr = new List<JTri>();       //三角形の重心X索引
         public List<int> wPnwk = new List<int>();
-        public Point[,] hugePnt = new Point[9, 2];
-        public int[,] hugeNum = new int[9, 2];
+        public Point[,] hugePnt = new Point[devX + 1, devY + 1];
+        public int[,] hugeNum = new int[devX + 1, devY + 1];
 
         //３Ｄ表示パーツ：0 元点 1 整理点 2 元線 3 指定線 4 三角辺 5 グラデーション 6 格子線 7 格子点
         public int[] VBOs = { -1, -1, -1, -1, -1, -1, -1, -1 };
