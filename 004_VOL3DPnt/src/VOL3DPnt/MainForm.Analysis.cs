@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
@@ -761,28 +760,25 @@ public bool TriangleCreate(BackgroundWorker bgWorker, DoWorkEventArgs e)
 						if (t2 >= 0)
 						{
 							STri w2 = sTr[t1];
-							int  c1 = l.t1;
 							int  d1 = l.n1;
-							STri q2 = sTr[t2];
-							int  c2 = l.t2;
 							int  d2 = l.n2;
 							// If the neighbour's far vertex lies inside this triangle's
 							// circumcircle, the shared edge is flipped and the two outer edges of
 							// the pair go back on the stack.
 							if (w2.cp.Dist(sPn[d2]) < w2.cr)
 							{
-								del_ln3(p1, p2, d1, c1);
-								del_trJ(sTr[c1].jp.x, c1);
-								del_ln3(p1, p2, d2, c2);
-								del_trJ(sTr[c2].jp.x, c2);
-								sTr[c1] = new STri(p1, d1, d2);
-								sTr[c1].OuterCircle(sPn[p1], sPn[d1], sPn[d2]);
-								put_ln3(p1, d1, d2, c1);
-								put_trJ(sTr[c1].jp.x, c1);
-								sTr[c2] = new STri(p2, d1, d2);
-								sTr[c2].OuterCircle(sPn[p2], sPn[d1], sPn[d2]);
-								put_ln3(p2, d1, d2, c2);
-								put_trJ(sTr[c2].jp.x, c2);
+								del_ln3(p1, p2, d1, t1);
+								del_trJ(sTr[t1].jp.x, t1);
+								del_ln3(p1, p2, d2, t2);
+								del_trJ(sTr[t2].jp.x, t2);
+								sTr[t1] = new STri(p1, d1, d2);
+								sTr[t1].OuterCircle(sPn[p1], sPn[d1], sPn[d2]);
+								put_ln3(p1, d1, d2, t1);
+								put_trJ(sTr[t1].jp.x, t1);
+								sTr[t2] = new STri(p2, d1, d2);
+								sTr[t2].OuterCircle(sPn[p2], sPn[d1], sPn[d2]);
+								put_ln3(p2, d1, d2, t2);
+								put_trJ(sTr[t2].jp.x, t2);
 								if (d1 != p3)
 								{
 									a.Add(new PLine(p1, d1, d2));
@@ -1034,7 +1030,6 @@ public bool TriangleCreateS(BackgroundWorker bgWorker, DoWorkEventArgs e)
 								continue;
 							}
 							STri w2 = sTr[t1];
-							STri q2 = sTr[t2];
 							if (w2.cp.Dist(sPn[p5]) < w2.cr)
 							{
 								del_ln3(p1, p2, p4, t1);
@@ -1143,8 +1138,7 @@ public bool TriangleCreateS(BackgroundWorker bgWorker, DoWorkEventArgs e)
 				py12 = sPn[tLn[t].p2].y;
 				if(KtnCheck(px1, py1, px2, py2, px11, py11, px12, py12))
 				{
-					SLine l2 = new SLine(tLn[t].p1, tLn[t].p2);
-					b.Add(l2);
+					b.Add(new SLine(tLn[t].p1, tLn[t].p2));
 				}
 			}
 //
@@ -1191,8 +1185,7 @@ public bool TriangleCreateS(BackgroundWorker bgWorker, DoWorkEventArgs e)
 						// back for a later round instead of being flipped.
 						if(KtnCheck(px1, py1, px2, py2, px11, py11, px12, py12))
 						{
-							SLine l2 = new SLine(p1, p2);
-							b.Add(l2);
+							b.Add(new SLine(p1, p2));
 							continue;
 						}
 						del_ln3(p1, p2, p4, t1);
@@ -1209,8 +1202,7 @@ public bool TriangleCreateS(BackgroundWorker bgWorker, DoWorkEventArgs e)
 						put_trJ((sPn[p2].x + sPn[p4].x + sPn[p5].x) / 3, t2);
 						continue;
 					}
-					SLine l3 = new SLine(p1, p2);
-					b.Add(l3);
+					b.Add(new SLine(p1, p2));
 				}
 				// Retrying stops once a full round removes no edge, so crossings that cannot be
 				// resolved do not loop forever.

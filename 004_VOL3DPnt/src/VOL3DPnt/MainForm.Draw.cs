@@ -176,9 +176,7 @@ namespace VOL3DPnt
                 // only the filled part and no zero-padded vertices at the origin.
                 if (vertices.Length != j)
                 {
-                    dummyVertices = new float[j];
-                    Array.Copy(vertices, dummyVertices, j);
-                    vertices = dummyVertices;					// vertices配列を実際のサイズの配列に置き換える
+                    Array.Resize(ref vertices, j);					// vertices配列を実際のサイズの配列に置き換える
                 }
 
                 VBOs[0] = GL.GenBuffer();
@@ -217,9 +215,7 @@ namespace VOL3DPnt
                 ElementCount[1] = j / 3;
                 if (vertices.Length != j)
                 {
-                    dummyVertices = new float[j];
-                    Array.Copy(vertices, dummyVertices, j);
-                    vertices = dummyVertices;					// vertices配列を実際のサイズの配列に置き換える
+                    Array.Resize(ref vertices, j);					// vertices配列を実際のサイズの配列に置き換える
                 }
 
                 VBOs[1] = GL.GenBuffer();
@@ -292,9 +288,7 @@ namespace VOL3DPnt
                 ElementCount[2] = j;
                 if (indices.Length != j)
                 {
-                    dummyIndices = new uint[j];
-                    Array.Copy(indices, dummyIndices, j);
-                    indices = dummyIndices;					// indices配列を実際のサイズの配列に置き換える
+                    Array.Resize(ref indices, j);					// indices配列を実際のサイズの配列に置き換える
                 }
 
                 VBOs[2] = GL.GenBuffer();
@@ -350,9 +344,7 @@ namespace VOL3DPnt
                 ElementCount[3] = j;
                 if (indices.Length != j)
                 {
-                    dummyIndices = new uint[j];
-                    Array.Copy(indices, dummyIndices, j);
-                    indices = dummyIndices;					// indices配列を実際のサイズの配列に置き換える
+                    Array.Resize(ref indices, j);					// indices配列を実際のサイズの配列に置き換える
                 }
 
                 VBOs[3] = GL.GenBuffer();
@@ -417,9 +409,7 @@ namespace VOL3DPnt
             ElementCount[4] = j;
             if (indices.Length != j)
             {
-                dummyIndices = new uint[j];
-                Array.Copy(indices, dummyIndices, j);
-                indices = dummyIndices;					// indices配列を実際のサイズの配列に置き換える
+                Array.Resize(ref indices, j);					// indices配列を実際のサイズの配列に置き換える
             }
 
             VBOs[4] = GL.GenBuffer();
@@ -490,9 +480,7 @@ namespace VOL3DPnt
             ElementCount[5] = j;
             if (indices.Length != j)
             {
-                dummyIndices = new uint[j];
-                Array.Copy(indices, dummyIndices, j);
-                indices = dummyIndices;					// indices配列を実際のサイズの配列に置き換える
+                Array.Resize(ref indices, j);					// indices配列を実際のサイズの配列に置き換える
             }
 
             // There is one colour per vertex, taken from its height, so the same index buffer
@@ -622,9 +610,7 @@ namespace VOL3DPnt
             ElementCount[6] = j / 3;
             if (vertices.Length != j)
             {
-                dummyVertices = new float[j];
-                Array.Copy(vertices, dummyVertices, j);
-                vertices = dummyVertices;					// vertices配列を実際のサイズの配列に置き換える
+                Array.Resize(ref vertices, j);					// vertices配列を実際のサイズの配列に置き換える
             }
 
             VBOs[6] = GL.GenBuffer();
@@ -677,9 +663,7 @@ namespace VOL3DPnt
             ElementCount[7] = j / 3;
             if (vertices.Length != j)
             {
-                dummyVertices = new float[j];
-                Array.Copy(vertices, dummyVertices, j);
-                vertices = dummyVertices;					// vertices配列を実際のサイズの配列に置き換える
+                Array.Resize(ref vertices, j);					// vertices配列を実際のサイズの配列に置き換える
             }
 
             VBOs[7] = GL.GenBuffer();
@@ -741,9 +725,7 @@ namespace VOL3DPnt
             ElementCountDP = j;
             if (iDeletePoint.Length != j)
             {
-                dummyIndices = new uint[j];
-                Array.Copy(iDeletePoint, dummyIndices, j);
-                iDeletePoint = dummyIndices;					// iDeletePoint配列を実際のサイズの配列に置き換える
+                Array.Resize(ref iDeletePoint, j);					// iDeletePoint配列を実際のサイズの配列に置き換える
             }
 
             VBODeletePoint = GL.GenBuffer();

@@ -15,8 +15,6 @@ namespace VOL3DPnt {
         public float[] colors2;
         public uint[] indices;
         public uint[] indices2;
-        public float[] dummyVertices;
-        public uint[] dummyIndices;
         public int VertexArrayObject;
         public int VertexArrayObject2;
         public Shader _shaderPoint;
