@@ -3,7 +3,7 @@ using System.Linq;
 using VOL3DPnt;
 using Xunit;
 
-// 004 issue 5: thinning, triangulation with and without breaklines, grid heights, the licence check.
+// 004: thinning, triangulation with and without breaklines, grid heights, the licence check.
 public class AnalysisTests
 {
     static double Plane(double x, double y) { return 5 + 0.1 * x + 0.2 * y; }

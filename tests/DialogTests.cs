@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using VOL3DPnt;
 using Xunit;
 
-// 004 issue 6: settings, test points, volume.
+// 004: settings, test points, volume.
 public class DialogTests
 {
     [Fact]

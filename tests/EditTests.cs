@@ -2,7 +2,7 @@ using System.Linq;
 using VOL3DPnt;
 using Xunit;
 
-// 004 issue 7: deleting points and breaklines with a dragged rectangle.
+// 004: deleting points and breaklines with a dragged rectangle.
 public class EditTests
 {
     // A row of points along x = 0..100 with breaklines between neighbours.

@@ -4,7 +4,7 @@ using System.Text;
 using VOL3DPnt;
 using Xunit;
 
-// 004 issue 4: DXF, CSV, work file, recent files, grid-point CSV.
+// 004: DXF, CSV, work file, recent files, grid-point CSV.
 public class FileTests
 {
     static string Temp(string name, string text)

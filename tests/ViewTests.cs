@@ -3,7 +3,7 @@ using System.Linq;
 using VOL3DPnt;
 using Xunit;
 
-// 004 issue 3: the window, its view and the view jobs.
+// 004: the window, its view and the view jobs.
 public class ViewTests
 {
     static MainForm WithPoints()
@@ -84,7 +84,7 @@ public class ViewTests
         }
     }
 
-    // Issue 10: the wheel still zooms once a modal dialog (here the version box) has been closed.
+    // The wheel still zooms once a modal dialog (here the version box) has been closed.
     [Fact]
     public void WheelZoomsAfterADialogWasClosed() { Viewer.Run(WheelZoomsAfterADialogWasClosedBody); }
 
