@@ -38,10 +38,11 @@ static class Programs
         }
     }
 
-    // Clicks the first window (a message box's button) whose name matches, once it shows.
+    // Clicks the first shown window (a message box's button) whose name matches, once it shows.
+    // A window that is not shown, such as a closed box's that is not yet destroyed, takes no click.
     public static Process PressLater(string name)
     {
-        return Process.Start(new ProcessStartInfo("bash", "-c \"w=$(timeout 30 xdotool search --sync --name '" + name + "' | head -1) && sleep 1 && xdotool mousemove --window $w 5 5 click 1\"") { UseShellExecute = false });
+        return Process.Start(new ProcessStartInfo("bash", "-c \"w=$(timeout 60 xdotool search --sync --onlyvisible --name '" + name + "' | head -1) && sleep 1 && xdotool mousemove --window $w 5 5 click 1\"") { UseShellExecute = false });
     }
 
     // Runs a program that shows a message box, presses its OK button and gives the exit code.
